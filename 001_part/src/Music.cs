@@ -4,6 +4,8 @@ using UnityEngine;
 [Serializable]
 public partial class Music : MonoBehaviour
 {
+    public float currentMusicTime;
+
     // Use this for initialization
     public virtual void Start()
     {

@@ -4,6 +4,8 @@ using UnityEngine;
 [Serializable]
 public partial class VisibleMeshController : MonoBehaviour
 {
+    public static int Player;
+
     static VisibleMeshController()
     {
         // Red moves first.
