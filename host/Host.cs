@@ -254,7 +254,7 @@ public static class Host
 		}
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 		{
-			if (label.text != "")
+			if (label.text != "" && label.color.a > 0)
 			{
 				string color = label.color.Equals(Color.red) ? " [red]" : label.color.Equals(Color.green) ? " [green]" : "";
 				Transform parent = label.transform.parent;
