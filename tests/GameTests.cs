@@ -11,16 +11,14 @@ namespace Tests
 		public void HumanTapsAndTheComputerAnswersUntilALineWins()
 		{
 			Playground playground = Play.Start("game", "--ai", "Hard");
-			string[] mine = { "000", "033", "300", "333", "030", "303", "012", "321", "210", "123" };
-			foreach (string field in mine)
+			foreach (int[] c in Enumerable.Range(0, 64).Select(i => i * 37 % 64).Select(i => new[] { i / 16, i / 4 % 4, i % 4 }))
 			{
-				int[] c = field.Select(ch => ch - '0').ToArray();
 				if (playground.GameState != GameState.Continue || Play.Field(c[0], c[1], c[2]) != FieldState.Empty)
 				{
 					continue;
 				}
 				int played = playground.PlayedFields;
-				Host.Execute("tap " + string.Join(" ", field.ToCharArray()));
+				Host.Execute(string.Format("tap {0} {1} {2}", c[0], c[1], c[2]));
 				Assert.Equal(FieldState.Player1, Play.Field(c[0], c[1], c[2]));
 				Play.Until(() => playground.PlayedFields == played + 2 || playground.GameState != GameState.Continue, 4);
 			}

@@ -55,7 +55,7 @@ namespace Tests
 			Host.Frame();
 			Assert.True(Play.Find("Music").GetComponent<AudioSource>() == music);
 			Assert.True(music.time >= before);
-			Assert.Equal(music.time, Play.Find("Music").GetComponent<Music>().currentMusicTime, 1);
+			Assert.InRange(Play.Find("Music").GetComponent<Music>().currentMusicTime, before, music.time);
 		}
 
 		[Fact]

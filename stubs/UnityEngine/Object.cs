@@ -153,11 +153,6 @@ namespace UnityEngine
 			s_All.Add(this);
 		}
 
-		public bool active
-		{
-			get { return m_Active; }
-		}
-
 		public Transform transform
 		{
 			get { return (Transform)m_Components[0]; }
