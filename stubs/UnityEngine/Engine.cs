@@ -8,7 +8,7 @@ namespace UnityEngine
 {
 	public static class PlayerLoop
 	{
-		private static readonly Dictionary<string, MethodInfo> ms_Methods = new Dictionary<string, MethodInfo>();
+		private static readonly Dictionary<(Type, string, int), MethodInfo> ms_Methods = new Dictionary<(Type, string, int), MethodInfo>();
 		private static GameObject ms_MouseDownOn;
 		private static bool ms_MouseWasDown;
 
@@ -18,7 +18,7 @@ namespace UnityEngine
 		internal static void Call(Component target, string name, params object[] args)
 		{
 			Type type = target.GetType();
-			string key = type.FullName + "." + name + "/" + args.Length;
+			(Type, string, int) key = (type, name, args.Length);
 			MethodInfo method;
 			if (!ms_Methods.TryGetValue(key, out method))
 			{

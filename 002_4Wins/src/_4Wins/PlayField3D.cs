@@ -62,12 +62,10 @@ namespace _4Wins
 
 		public GameState Evaluate()
 		{
-			foreach (Line line in m_Lines)
+			List<Line> won = FindWinningLines();
+			if (won.Count > 0)
 			{
-				if (line.IsWinningLine())
-				{
-					return GetField(line[0]) == FieldState.Player1 ? GameState.Player1Won : GameState.Player2Won;
-				}
+				return GetField(won[0][0]) == FieldState.Player1 ? GameState.Player1Won : GameState.Player2Won;
 			}
 			return m_PlayedFields == FieldCount ? GameState.Stop : GameState.Continue;
 		}
