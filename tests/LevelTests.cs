@@ -67,6 +67,9 @@ namespace Tests
 			Host.Execute("click 1 2 3");
 			Host.Execute("click 10 10");
 			Host.Execute("click 3 3 3");
+			Host.Execute("click 0 0 0");
+			Assert.Equal(2, VisibleMeshController.Player);
+			Assert.False(Play.Find("Cell_000").transform.FindChild("Black_Ball").renderer.enabled);
 			Assert.StartsWith("R . . . ", Host.Render().Split('\n')[2]);
 			Assert.Equal("K ", Host.Render().Split('\n')[3].Substring(2 * 4 * 2 + 2 * 2 + 2 * 3, 2));
 			Assert.EndsWith("R   ", Host.Render().Split('\n')[5]);

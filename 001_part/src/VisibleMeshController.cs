@@ -20,6 +20,10 @@ public partial class VisibleMeshController : MonoBehaviour
     public virtual void OnMouseUp()
     {
         Transform other = null;
+        // A cell that already shows a piece keeps it, and the turn stays.
+        if (transform.FindChild("Red_Ball").renderer.enabled || transform.FindChild("Black_Ball").renderer.enabled) {
+            return;
+        }
         if (Player == 1) {
             other = transform.FindChild("Red_Ball");
             // Player is static, so the turn is shared by every cell.
