@@ -61,8 +61,8 @@ namespace Tests
 				Host.Execute("tap 0 0 3");
 				Client("wait 0.5", "Result: You lost");
 				Assert.Equal("You won", Play.Label("Result"));
-				// (10 + 57 free fields - 7 played) x 4
-				Assert.Equal(240, server.PointsWon);
+				// (10 + 57 free fields) x 4
+				Assert.Equal(268, server.PointsWon);
 				Client("wait 0.1", "Points: 10 points");
 
 				Host.Execute("press Replay");

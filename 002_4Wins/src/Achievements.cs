@@ -505,11 +505,10 @@ public static class Achievements
 			}
 			
 			int wins = PlayerData.Instance.IncGamesWon();
-			// Uses > here but >= for stones, so the 20-win achievement needs a 21st win.
-			if (wins > 20) { GrantAchievement(AchievementList.WINS_20); }
-			if (wins > 100) { GrantAchievement(AchievementList.WINS_100); }
-			if (wins > 500) { GrantAchievement(AchievementList.WINS_500); }
-			if (wins > 1000) { GrantAchievement(AchievementList.WINS_1000); }
+			if (wins >= 20) { GrantAchievement(AchievementList.WINS_20); }
+			if (wins >= 100) { GrantAchievement(AchievementList.WINS_100); }
+			if (wins >= 500) { GrantAchievement(AchievementList.WINS_500); }
+			if (wins >= 1000) { GrantAchievement(AchievementList.WINS_1000); }
 			
 			IPlayField playfield = playground.Playfield;
 			Line[] lines = playfield.Lines;

@@ -164,14 +164,13 @@ public static class ComputeResults
 	}
 	
 	/// <summary>
-	/// The opponent rank is fixed at Novice with modifier 1, so winnerPts = (10 + free - played) *
-	/// 4. This goes negative when played exceeds free + 10.
+	/// The opponent rank is fixed at Novice with modifier 1, so winnerPts = (10 + free) * 4.
 	/// </summary>
 	public static void ComputeMutliPlayer(Playground pg, out int winnerPts, out int loserPts)
 	{
 		int playedFields = pg.PlayedFields;
 		int freeFields = pg.FieldCount - playedFields;
-		int bodyPoints = MINIMUM_POINTS + freeFields - playedFields;
+		int bodyPoints = MINIMUM_POINTS + freeFields;
 		PlayerRank opponentRank = PlayerRank.Novice;
 		int opponentRankModifier = 1;
 		

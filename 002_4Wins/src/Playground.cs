@@ -345,6 +345,7 @@ public class Playground : MonoBehaviour
 							{
 								child.parent = null;
 								GameObject.Destroy(child.gameObject);
+								i--;
 								continue;
 							}
 						}
