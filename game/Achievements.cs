@@ -81,7 +81,7 @@ public static class Achievements
 	
 	internal static event AchievementHandler AchievementGranted;
 	
-	private static void OnAchievmentGranted(ref Achievement achievement)
+	private static void OnAchievementGranted(ref Achievement achievement)
 	{
 		if (AchievementGranted != null)
 		{
@@ -112,10 +112,10 @@ public static class Achievements
 		InitAchievements();
 		
 		// Points come from the table, so InitAchievements must run first or the array is null.
-		if (PlayerData.Instance.GrantAchievement(id, AllAchievemts[(int)id].Points))
+		if (PlayerData.Instance.GrantAchievement(id, AllAchievements[(int)id].Points))
 		{
 			Debug.Log("New achievement! " + id);
-			OnAchievmentGranted(ref AllAchievemts[(int)id]);
+			OnAchievementGranted(ref AllAchievements[(int)id]);
 		}
 		
 		GrantAchievementPlatform((int)id);
@@ -124,13 +124,13 @@ public static class Achievements
 	private static void GrantAchievementPlatform(int id)
 	{
 		// An OpenFeint ID of 0 means no platform achievement is sent.
-		if (AllAchievemts[id].OpenFeintID != 0)
+		if (AllAchievements[id].OpenFeintID != 0)
 		{
-			OpenFeintInterface.Instance.GrantAchievement(AllAchievemts[id].OpenFeintID);
+			OpenFeintInterface.Instance.GrantAchievement(AllAchievements[id].OpenFeintID);
 		}
 	}
 	
-	private static Achievement[] AllAchievemts;
+	private static Achievement[] AllAchievements;
 	
 	/// <summary>
 	/// Lazy and idempotent: the table is built on the first grant only. Any enum value left without
@@ -138,15 +138,15 @@ public static class Achievements
 	/// </summary>
 	private static void InitAchievements()
 	{
-		if (AllAchievemts != null)
+		if (AllAchievements != null)
 		{
 			return;
 		}
 		
-		AllAchievemts = new Achievement[(int)AchievementList.COUNT];
+		AllAchievements = new Achievement[(int)AchievementList.COUNT];
 		
 		// FIRST MOVE
-		AllAchievemts[(int)AchievementList.FIRST_MOVE].Init
+		AllAchievements[(int)AchievementList.FIRST_MOVE].Init
 		    (AchievementList.FIRST_MOVE,
              250,
 		  		1612062,
@@ -154,7 +154,7 @@ public static class Achievements
 		  		"First Move");
 		
 		// BAD ROUND
-		AllAchievemts[(int)AchievementList.BAD_ROUND].Init
+		AllAchievements[(int)AchievementList.BAD_ROUND].Init
 			(AchievementList.BAD_ROUND,
              250,
 		   		1612082,
@@ -162,7 +162,7 @@ public static class Achievements
 		  		"Bad Round");
 		
 		// LUCKY EASY WINNER
-		AllAchievemts[(int)AchievementList.LUCKY_EASY_WINNER].Init
+		AllAchievements[(int)AchievementList.LUCKY_EASY_WINNER].Init
 			(AchievementList.LUCKY_EASY_WINNER,
 		   		500,
 		  		1612782,
@@ -170,7 +170,7 @@ public static class Achievements
 		  		"Lucky Easy Winner");
 		
 		// LUCKY MEDIUM WINNER
-		AllAchievemts[(int)AchievementList.LUCKY_MEDIUM_WINNER].Init
+		AllAchievements[(int)AchievementList.LUCKY_MEDIUM_WINNER].Init
 			(AchievementList.LUCKY_MEDIUM_WINNER,
 		   		500,
 		  		1612792,
@@ -178,7 +178,7 @@ public static class Achievements
 		  		"Lucky Medium Winner");
 		
 		// LUCKY HARD WINNER
-		AllAchievemts[(int)AchievementList.LUCKY_HARD_WINNER].Init
+		AllAchievements[(int)AchievementList.LUCKY_HARD_WINNER].Init
 			(AchievementList.LUCKY_HARD_WINNER,
 		   		750,
 		  		1612802,
@@ -186,7 +186,7 @@ public static class Achievements
 		  		"Lucky Hard Winner");
 		
 		// LUCKY MASTER WINNER
-		AllAchievemts[(int)AchievementList.LUCKY_MASTER_WINNER].Init
+		AllAchievements[(int)AchievementList.LUCKY_MASTER_WINNER].Init
 			(AchievementList.LUCKY_MASTER_WINNER,
 		    	1000,
 		   		1696922,
@@ -194,7 +194,7 @@ public static class Achievements
 		  		"Lucky Master Winner");
 
 		// TURN TIME FAST
-		AllAchievemts[(int)AchievementList.TURN_TIME_10].Init
+		AllAchievements[(int)AchievementList.TURN_TIME_10].Init
 			(AchievementList.TURN_TIME_10,
 		     	2500,
 		  		1696932,
@@ -202,7 +202,7 @@ public static class Achievements
 		  		"Turntime 10");
 
 		// TURN TIME QUICK
-		AllAchievemts[(int)AchievementList.TURN_TIME_06].Init
+		AllAchievements[(int)AchievementList.TURN_TIME_06].Init
 			(AchievementList.TURN_TIME_06,
 		     	5000,
 		  		1696942,
@@ -210,7 +210,7 @@ public static class Achievements
 		  		"Turntime 6");
 
 		// TURN TIME FASTEST
-		AllAchievemts[(int)AchievementList.TURN_TIME_04].Init
+		AllAchievements[(int)AchievementList.TURN_TIME_04].Init
 			(AchievementList.TURN_TIME_04,
 		     	7500,
 		  		1696952,
@@ -218,7 +218,7 @@ public static class Achievements
 		  		"Turntime 4");
 
 		// APPRENTICE
-		AllAchievemts[(int)AchievementList.APPRENTICE].Init
+		AllAchievements[(int)AchievementList.APPRENTICE].Init
 			(AchievementList.APPRENTICE,
 		     	1000,
 		  		1705052,
@@ -226,7 +226,7 @@ public static class Achievements
 		  		"Apprentice");
 		
 		// ADEPT
-		AllAchievemts[(int)AchievementList.ADEPT].Init
+		AllAchievements[(int)AchievementList.ADEPT].Init
 			(AchievementList.ADEPT,
 		     	10000,
 		  		1705062,
@@ -234,7 +234,7 @@ public static class Achievements
 		  		"Adept");
 		
 		// EXPERT
-		AllAchievemts[(int)AchievementList.EXPERT].Init
+		AllAchievements[(int)AchievementList.EXPERT].Init
 			(AchievementList.EXPERT,
 		     	40000,
 		  		1705072,
@@ -242,7 +242,7 @@ public static class Achievements
 		  		"Expert");
 		
 		// MASTER
-		AllAchievemts[(int)AchievementList.MASTER].Init
+		AllAchievements[(int)AchievementList.MASTER].Init
 			(AchievementList.MASTER,
 		     	100000,
 		  		1705082,
@@ -250,7 +250,7 @@ public static class Achievements
 		  		"Master");
 		
 		// GODLIKE
-		AllAchievemts[(int)AchievementList.GODLIKE].Init
+		AllAchievements[(int)AchievementList.GODLIKE].Init
 			(AchievementList.GODLIKE,
 		     	250000,
 		  		1705092,
@@ -258,7 +258,7 @@ public static class Achievements
 		  		"Godlike");
 
 		// PLAYED_1_HOUR
-		AllAchievemts[(int)AchievementList.PLAYED_1_HOUR].Init
+		AllAchievements[(int)AchievementList.PLAYED_1_HOUR].Init
 			(AchievementList.PLAYED_1_HOUR,
 		         1000,
 		  		1705102,
@@ -266,7 +266,7 @@ public static class Achievements
 		  		"1 Hour");
 
 		// PLAYED_10_HOURS
-		AllAchievemts[(int)AchievementList.PLAYED_10_HOURS].Init
+		AllAchievements[(int)AchievementList.PLAYED_10_HOURS].Init
 			(AchievementList.PLAYED_10_HOURS,
 		         10000,
 		  		1705112,
@@ -274,7 +274,7 @@ public static class Achievements
 		  		"10 Hours");
 
 		// PLAYED_30_HOURS
-		AllAchievemts[(int)AchievementList.PLAYED_30_HOURS].Init
+		AllAchievements[(int)AchievementList.PLAYED_30_HOURS].Init
 			(AchievementList.PLAYED_30_HOURS,
 		         30000,
 		  		1705122,
@@ -282,7 +282,7 @@ public static class Achievements
 		  		"30 Hours");
 
 		// PLAYED_80_HOURS
-		AllAchievemts[(int)AchievementList.PLAYED_80_HOURS].Init
+		AllAchievements[(int)AchievementList.PLAYED_80_HOURS].Init
 			(AchievementList.PLAYED_80_HOURS,
 		         50000,
 		  		1705132,
@@ -290,7 +290,7 @@ public static class Achievements
 		  		"80 Hours");
 
 		// WINS_20 
-		AllAchievemts[(int)AchievementList.WINS_20].Init
+		AllAchievements[(int)AchievementList.WINS_20].Init
 			(AchievementList.WINS_20,
 		         1000,
 		  		1705142,
@@ -298,7 +298,7 @@ public static class Achievements
 		  		"20 Wins");
 
 		// WINS_100
-		AllAchievemts[(int)AchievementList.WINS_100].Init
+		AllAchievements[(int)AchievementList.WINS_100].Init
 			(AchievementList.WINS_100,
 		         10000,
 		  		1705152,
@@ -306,7 +306,7 @@ public static class Achievements
 		  		"100 Wins");
 
 		// WINS_500
-		AllAchievemts[(int)AchievementList.WINS_500].Init
+		AllAchievements[(int)AchievementList.WINS_500].Init
 			(AchievementList.WINS_500,
 		         50000,
 		  		1705162,
@@ -314,7 +314,7 @@ public static class Achievements
 		  		"500 Wins");
 
 		// WINS_1000
-		AllAchievemts[(int)AchievementList.WINS_1000].Init
+		AllAchievements[(int)AchievementList.WINS_1000].Init
 			(AchievementList.WINS_1000,
 		         100000,
 		  		1705172,
@@ -322,7 +322,7 @@ public static class Achievements
 		  		"1000 Wins");
 
 		// WINS_IN_A_ROW_4
-		AllAchievemts[(int)AchievementList.WINS_IN_A_ROW_4].Init
+		AllAchievements[(int)AchievementList.WINS_IN_A_ROW_4].Init
 			(AchievementList.WINS_IN_A_ROW_4,
 		         1000,
 		  		1705182,
@@ -330,7 +330,7 @@ public static class Achievements
 		  		"4 Wins in a row");
 
 		// WINS_IN_A_ROW_10
-		AllAchievemts[(int)AchievementList.WINS_IN_A_ROW_10].Init
+		AllAchievements[(int)AchievementList.WINS_IN_A_ROW_10].Init
 			(AchievementList.WINS_IN_A_ROW_10,
 		         5000,
 		  		1705192,
@@ -338,7 +338,7 @@ public static class Achievements
 		  		"10 Wins in a row");
 
 		// WINS_IN_A_ROW_25
-		AllAchievemts[(int)AchievementList.WINS_IN_A_ROW_25].Init
+		AllAchievements[(int)AchievementList.WINS_IN_A_ROW_25].Init
 			(AchievementList.WINS_IN_A_ROW_25,
 		         10000,
 		  		1705202,
@@ -346,7 +346,7 @@ public static class Achievements
 		  		"25 Wins in a row");
 
 		// LAYER WINNER
-		AllAchievemts[(int)AchievementList.WIN_LAYER_ROW].Init
+		AllAchievements[(int)AchievementList.WIN_LAYER_ROW].Init
 			(AchievementList.WIN_LAYER_ROW,
 		     	500,
 		  		1696962,
@@ -354,7 +354,7 @@ public static class Achievements
 		  		"Layer Winner");
 
 		// VERTICAL WINNER
-		AllAchievemts[(int)AchievementList.WIN_VERTICAL_ROW].Init
+		AllAchievements[(int)AchievementList.WIN_VERTICAL_ROW].Init
 			(AchievementList.WIN_VERTICAL_ROW,
 		     	500,
 		  		1613322,
@@ -362,7 +362,7 @@ public static class Achievements
 		  		"Vertical Winner");
 
 		// HORIZONTAL WINNER
-		AllAchievemts[(int)AchievementList.WIN_HORIZONTAL_ROW].Init
+		AllAchievements[(int)AchievementList.WIN_HORIZONTAL_ROW].Init
 			(AchievementList.WIN_HORIZONTAL_ROW,
 		     	500,
 		  		1613332,
@@ -370,7 +370,7 @@ public static class Achievements
 		  		"Horizontal Winner");
 
 		// DIAGONAL 2D WINNER
-		AllAchievemts[(int)AchievementList.WIN_DIAGONAL_2D_ROW].Init
+		AllAchievements[(int)AchievementList.WIN_DIAGONAL_2D_ROW].Init
 			(AchievementList.WIN_DIAGONAL_2D_ROW,
 		     	500,
 		  		1613342,
@@ -378,7 +378,7 @@ public static class Achievements
 		  		"Diagonal Winner");
 
 		// DIAGONAL 3D WINNER
-		AllAchievemts[(int)AchievementList.WIN_DIAGONAL_3D_ROW].Init
+		AllAchievements[(int)AchievementList.WIN_DIAGONAL_3D_ROW].Init
 			(AchievementList.WIN_DIAGONAL_3D_ROW,
 		     	500,
 		  		1613352,
@@ -386,7 +386,7 @@ public static class Achievements
 		  		"3D Winner");
 
 		// 100 SPHERES
-		AllAchievemts[(int)AchievementList.PLACED_100_SPHERES].Init
+		AllAchievements[(int)AchievementList.PLACED_100_SPHERES].Init
 			(AchievementList.PLACED_100_SPHERES,
 		     	500,
 		  		1620672,
@@ -394,7 +394,7 @@ public static class Achievements
 		  		"100 Gems");
 		
 		// 1000 SPHERES
-		AllAchievemts[(int)AchievementList.PLACED_1000_SPHERES].Init
+		AllAchievements[(int)AchievementList.PLACED_1000_SPHERES].Init
 			(AchievementList.PLACED_1000_SPHERES,
 		     	1000,
 		  		1620682,
@@ -402,7 +402,7 @@ public static class Achievements
 		  		"1000 Gems");
 
 		// 10000 SPHERES
-		AllAchievemts[(int)AchievementList.PLACED_10000_SPHERES].Init
+		AllAchievements[(int)AchievementList.PLACED_10000_SPHERES].Init
 			(AchievementList.PLACED_10000_SPHERES,
 		     	5000,
 		  		1620692,
@@ -410,7 +410,7 @@ public static class Achievements
 		  		"10000 Gems");
 
 		// 100000 SPHERES
-		AllAchievemts[(int)AchievementList.PLACED_100000_SPHERES].Init
+		AllAchievements[(int)AchievementList.PLACED_100000_SPHERES].Init
 			(AchievementList.PLACED_100000_SPHERES,
 		         15000,
 		  		1620702,
@@ -418,7 +418,7 @@ public static class Achievements
 		  		"100000 Gems");
 
 		// FIRST ONLINE GAME
-		AllAchievemts[(int)AchievementList.FIRST_ONLINE_GAME].Init
+		AllAchievements[(int)AchievementList.FIRST_ONLINE_GAME].Init
 			(AchievementList.FIRST_ONLINE_GAME,
 		         500,
 		  		1705212,

@@ -138,7 +138,7 @@ public static class ComputeResults
 		return Mathf.RoundToInt(pts);
 	}
 	
-	public static int GetSingplePlayerLoserPts()
+	public static int GetSinglePlayerLoserPts()
 	{
 		return MINIMUM_POINTS;
 	}
@@ -166,7 +166,7 @@ public static class ComputeResults
 	/// <summary>
 	/// The opponent rank is fixed at Novice with modifier 1, so winnerPts = (10 + free) * 4.
 	/// </summary>
-	public static void ComputeMutliPlayer(Playground pg, out int winnerPts, out int loserPts)
+	public static void ComputeMultiPlayer(Playground pg, out int winnerPts, out int loserPts)
 	{
 		int playedFields = pg.PlayedFields;
 		int freeFields = pg.FieldCount - playedFields;

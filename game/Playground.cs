@@ -754,7 +754,7 @@ public class Playground : MonoBehaviour
 			}
 			else if (winner != null) // loss
 			{
-				m_PointsWon = ComputeResults.GetSingplePlayerLoserPts();
+				m_PointsWon = ComputeResults.GetSinglePlayerLoserPts();
 			}
 			else
 			{
@@ -765,7 +765,7 @@ public class Playground : MonoBehaviour
 		{
 			int localPlayerPtsWon;
 			int otherPlayerPtsWon;
-			ComputeResults.ComputeMutliPlayer(this, out localPlayerPtsWon, out otherPlayerPtsWon);
+			ComputeResults.ComputeMultiPlayer(this, out localPlayerPtsWon, out otherPlayerPtsWon);
 			
 			if (localPlayerHasWon)
 			{
