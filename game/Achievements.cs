@@ -466,25 +466,25 @@ public static class Achievements
 	{
 		double gameSeconds = playground.GameTime.TotalSeconds;
 		// Game time is rounded to whole seconds before it is added, e.g. 59.6 s counts as 60.
-		int ttplayed = PlayerData.Instance.AddPlayTime(Mathf.RoundToInt((float)gameSeconds));
+		int totalPlayTime = PlayerData.Instance.AddPlayTime(Mathf.RoundToInt((float)gameSeconds));
 		
 		// Strictly greater, so exactly 3600 s of total play does not yet earn the first hour.
-		if (ttplayed > (60 * 60))
+		if (totalPlayTime > (60 * 60))
 		{
 			GrantAchievement(AchievementList.PLAYED_1_HOUR);
 		}
 		
-		if (ttplayed > (60 * 60 * 10))
+		if (totalPlayTime > (60 * 60 * 10))
 		{
 			GrantAchievement(AchievementList.PLAYED_10_HOURS);
 		}
 		
-		if (ttplayed > (60 * 60 * 30))
+		if (totalPlayTime > (60 * 60 * 30))
 		{
 			GrantAchievement(AchievementList.PLAYED_30_HOURS);
 		}
 		
-		if (ttplayed > (60 * 60 * 80))
+		if (totalPlayTime > (60 * 60 * 80))
 		{
 			GrantAchievement(AchievementList.PLAYED_80_HOURS);
 		}
@@ -537,7 +537,7 @@ public static class Achievements
 					? FieldState.Player1 : FieldState.Player2;
 				
 				PlayFieldCoordinates coords = new PlayFieldCoordinates();
-				int available = 0;
+				int stonesOffLayer = 0;
 				
 				for (int x = 0; x < playfield.Size; ++x)
 				{
@@ -554,13 +554,13 @@ public static class Achievements
 							if (playfield.GetField(coords) == winnerState &&
 							    !winningLine.IsOnSameLayer(coords))
 							{
-								++available;
+								++stonesOffLayer;
 							}
 						}
 					}
 				}
 				
-				if (available == 0)
+				if (stonesOffLayer == 0)
 				{
 					GrantAchievement(AchievementList.WIN_LAYER_ROW);
 				}

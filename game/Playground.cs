@@ -156,8 +156,8 @@ public class Playground : MonoBehaviour
 	{
 		if (m_Winner != null)
 		{
-			Player looser = (m_Winner.ID == m_Player1.ID) ? m_Player2 : m_Player1;
-			GameSetup.Instance.Starter = looser.ID;
+			Player loser = (m_Winner.ID == m_Player1.ID) ? m_Player2 : m_Player1;
+			GameSetup.Instance.Starter = loser.ID;
 		}
 		else
 		{
@@ -635,11 +635,11 @@ public class Playground : MonoBehaviour
 	[RPC]
 	protected void UpdateFieldRPC(int x, int y, int z, int state)
 	{
-		var oldState = (state == 1) ? Players.Player1 : Players.Player2;
+		var player = (state == 1) ? Players.Player1 : Players.Player2;
 
-		m_Field.SetField(new PlayFieldCoordinates(x, y, z), oldState);
+		m_Field.SetField(new PlayFieldCoordinates(x, y, z), player);
 		
-		SetCurrentPlayer( (oldState == m_Player1.ID) ? m_Player2 : m_Player1 );
+		SetCurrentPlayer( (player == m_Player1.ID) ? m_Player2 : m_Player1 );
 	}
 	
 	private void OnFieldChanged(object sender, PlayFieldCoordinates coords, FieldState state)

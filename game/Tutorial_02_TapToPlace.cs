@@ -108,10 +108,10 @@ public class Tutorial_02_TapToPlace : MonoBehaviour
                     }
                     break;
                 }
-                GameObject prefab = Instantiate(NewAchievementPrefab) as GameObject;
-                if (prefab != null)
+                GameObject newAchievement = Instantiate(NewAchievementPrefab) as GameObject;
+                if (newAchievement != null)
                 {
-                    Transform desc = prefab.transform.FindChild("Description");
+                    Transform desc = newAchievement.transform.FindChild("Description");
                     if (desc != null)
                     {
                         UILabel label = desc.GetComponent<UILabel>();
@@ -120,7 +120,7 @@ public class Tutorial_02_TapToPlace : MonoBehaviour
                             label.text = achievement.DisplayName;
                         }
                     }
-                    desc = prefab.transform.FindChild("Points");
+                    desc = newAchievement.transform.FindChild("Points");
                     if (desc != null)
                     {
                         UILabel label = desc.GetComponent<UILabel>();
@@ -131,7 +131,7 @@ public class Tutorial_02_TapToPlace : MonoBehaviour
                     }
                     // Reposition runs after parenting so the table lays out the new entry along
                     // with the remaining ones.
-                    prefab.transform.parent = panel;
+                    newAchievement.transform.parent = panel;
                     UITable table = panel.GetComponent<UITable>();
                     if (table != null)
                     {
