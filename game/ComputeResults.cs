@@ -70,9 +70,7 @@ public static class ComputeResults
 			max = (ulong)PointsPerRank.Apprentice;
 		}
 		
-		ulong rel  = pts - min;
-		float percent = (float)rel / ((float)(max - min));
-		return percent;
+		return (float)(pts - min) / (max - min);
 	}
 
 	internal static PlayerRank RankFromPoints(ulong pts)
@@ -174,7 +172,7 @@ public static class ComputeResults
 		PlayerRank opponentRank = PlayerRank.Novice;
 		int opponentRankModifier = 1;
 		
-		winnerPts = Mathf.RoundToInt((float)(bodyPoints * GetMultiplayerRankModifier(opponentRank) * opponentRankModifier));
+		winnerPts = Mathf.RoundToInt(bodyPoints * GetMultiplayerRankModifier(opponentRank) * opponentRankModifier);
 		loserPts = MINIMUM_POINTS;
 	}
 }

@@ -830,7 +830,7 @@ public class Playground : MonoBehaviour
 		
 		foreach(var line in list)
 		{
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < Dimensions; i++)
 			{
 				PlayFieldCoordinates newCoordinates = line[i];
 				int index = IndexFromCoords(newCoordinates);

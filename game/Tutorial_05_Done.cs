@@ -17,9 +17,8 @@ public class Tutorial_05_Done : MonoBehaviour
 
     void Awake()
     {
-        m_NextChange = DateTime.UtcNow;
         // The first combo appears 5 seconds after Awake, not immediately.
-        m_NextChange = m_NextChange.AddSeconds(5);
+        m_NextChange = DateTime.UtcNow.AddSeconds(5);
         m_DoUpdate = true;
     }
 

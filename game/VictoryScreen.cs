@@ -19,13 +19,10 @@ public class VictoryScreen : MonoBehaviour
         Playground playGround = Playground.GetComponent<Playground>();
         if (playGround.GameState != _4Wins.GameState.Continue)
         {
-            int Width = Screen.width;
-            int Height = Screen.height;
-
             int w = 250;
             int h = 100;
             // Centres a 250x100 area; on an 800x480 screen it starts at (275, 190).
-            GUILayout.BeginArea(new Rect((Width - w) / 2, (Height - h) / 2, w, h));
+            GUILayout.BeginArea(new Rect((Screen.width - w) / 2, (Screen.height - h) / 2, w, h));
             if (playGround.Winner != null)
             {
                 GUILayout.Label(string.Format("Player {0} won the game in {1:G}.\r\nYou got {2} points.",playGround.Winner.Name, playGround.GameTime, playGround.PointsWon));
