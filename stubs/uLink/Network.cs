@@ -212,7 +212,12 @@ namespace uLink
 			{
 				return;
 			}
-			bool wasServer = isServer;
+			Shut(isServer ? "uLink_OnServerUninitialized" : "uLink_OnDisconnectedFromServer", NetworkDisconnection.Disconnected);
+		}
+
+		// Ends this peer's part and tells the scripts how.
+		private static void Shut(string message, NetworkDisconnection how)
+		{
 			Close();
 			if (ms_Listener != null)
 			{
@@ -221,7 +226,7 @@ namespace uLink
 			}
 			peerType = NetworkPeerType.Disconnected;
 			status = NetworkStatus.Disconnected;
-			PlayerLoop.Broadcast(wasServer ? "uLink_OnServerUninitialized" : "uLink_OnDisconnectedFromServer", NetworkDisconnection.Disconnected);
+			PlayerLoop.Broadcast(message, how);
 		}
 
 		private static void Close()
@@ -286,10 +291,7 @@ namespace uLink
 				}
 				else
 				{
-					Close();
-					peerType = NetworkPeerType.Disconnected;
-					status = NetworkStatus.Disconnected;
-					PlayerLoop.Broadcast("uLink_OnDisconnectedFromServer", NetworkDisconnection.LostConnection);
+					Shut("uLink_OnDisconnectedFromServer", NetworkDisconnection.LostConnection);
 				}
 			}
 		}
